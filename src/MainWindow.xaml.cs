@@ -19,8 +19,8 @@ namespace Zalmerio.FctTool.Gui
     public partial class MainWindow : Window, INotifyPropertyChanged
     {
         /// <summary>
-        /// Bound to the tab control's SelectedIndex, so 0 selects the first page in Pages and 1 the
-        /// second.
+        /// Bound to the tab control's SelectedIndex, so 0 selects the first page in Pages, 1 the
+        /// second and 2 the third.
         /// </summary>
         int mainTabIndex;
         /// <summary>
@@ -115,7 +115,7 @@ namespace Zalmerio.FctTool.Gui
         }
 
         /// <summary>
-        /// On the first Begin of a command-line run, Locate shows tab 0 and FWUpdate shows tab 1;
+        /// On the first Begin of a command-line run, Locate shows tab 0 and FWUpdate shows tab 2;
         /// other commands leave the current tab as it is.
         /// </summary>
         public void MainCoreCommandTriggerEvent(object sender, CommandTriggerEventArgs args)
@@ -136,7 +136,7 @@ namespace Zalmerio.FctTool.Gui
                         MainTabIndex = 0;
                         break;
                     case CommandType.FWUpdate:
-                        MainTabIndex = 1;
+                        MainTabIndex = 2;
                         break;
                     default:
                         break;
