@@ -423,7 +423,7 @@ namespace Zalmerio.FctTool.Gui
             this.Timeout.Value = si.Value as string;
             this.Timeout.Error = si.Error;
 
-            si = MainCore.GetSettingInfo("--INTERFACE");
+            si = MainCore.GetSettingInfo("--SOURCE");
 
             this.Interface.Value = si.Value as string;
             this.Interface.Error = si.Error;
