@@ -188,6 +188,8 @@ namespace Zalmerio.FctTool.Gui
         {
             // Update input arguments
             AdjustArguments();
+            // Read before the "?" run, whose Begin refills the box from its own --NORESTART.
+            bool restart = Restart.ValueBool;
 
             // Get update id
             int updateErrorCode = await GetUpdateId();
@@ -225,7 +227,7 @@ namespace Zalmerio.FctTool.Gui
             {
                 arguments.Add(updateId);
             }
-            if (!Restart.ValueBool)
+            if (!restart)
             {
                 arguments.Add("--norestart");
             }
