@@ -2,6 +2,7 @@
 // A package is this replacement's own plain format: a .zip file whose Id is its file name, with an
 // entry firmware.txt that holds "Title=..." and "Version=...", update images named sys.update or
 // sys.update.<id>, and any other entries as files.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -124,7 +125,7 @@ namespace Zalmerio.FctTool.Core
             return string.Format("{0}: {1}, version {2}", descriptor.Id, descriptor.Title, descriptor.Version);
         }
 
-        private static List<MiniAntTargetDescriptor> ListEntries(ZipArchive package, System.Func<ZipArchiveEntry, bool> which, string prefix)
+        private static List<MiniAntTargetDescriptor> ListEntries(ZipArchive package, Func<ZipArchiveEntry, bool> which, string prefix)
         {
             return package.Entries.Where(which)
                 .Select(e => new MiniAntTargetDescriptor { Name = prefix + e.FullName, Title = e.Length + " bytes" })
