@@ -39,8 +39,8 @@ namespace Zalmerio.FctTool.Gui
 
         /// <summary>
         /// Caption and CoreCommand are read only here, so they must be set before the window is
-        /// shown. A nonzero core result closes the window as cancelled; with no command it simply
-        /// stays open.
+        /// shown. A nonzero core result closes the window as cancelled, unless the user has closed it
+        /// already; with no command it simply stays open.
         /// </summary>
         private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
@@ -48,7 +48,7 @@ namespace Zalmerio.FctTool.Gui
 
             if (CoreCommand != null)
             {
-                if (await GetMiniAntTarget() != 0)
+                if ((await GetMiniAntTarget() != 0) && this.IsVisible)
                 {
                     this.DialogResult = false;
                     this.Close();
