@@ -34,6 +34,7 @@ namespace Zalmerio.FctTool.Gui
           {
             byte[] exebin = new byte[strm.Length];
             strm.Read(exebin, 0, exebin.Length);
+            strm.Close();
             return Assembly.Load(exebin);
           }
           break;
@@ -54,6 +55,7 @@ namespace Zalmerio.FctTool.Gui
             {
               exebin = new byte[strm.Length];
               strm.Read(exebin, 0, exebin.Length);
+              strm.Close();
               return Assembly.Load(exebin);
             }
           }
